@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using ValviDor.Framework.Device;
 using ValviDor.Windows.Forms;
 using TPMSConfigUtility.Controller;
 

@@ -97,7 +97,8 @@ namespace ValviDor.Framework.IO.Serial
             if (Simulate)
             {
                 OnSimulateReceive(ref msg, data);
-                data = Packetizer.GetData(msg);
+                // as on the line, a reply without data hands back an empty payload
+                data = Packetizer.GetData(msg) ?? new byte[0];
                 OnDebugComms(DebugCommsType.RX, Hex(command, Packetizer.GetStatus(msg), data));
                 return Packetizer.GetStatus(msg);
             }
