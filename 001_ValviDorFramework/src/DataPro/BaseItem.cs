@@ -143,7 +143,7 @@ namespace ValviDor.Framework.DataPro
         public override string ToString()
         {
             string line = Line();
-            if (String.IsNullOrEmpty(_comment))
+            if (String.IsNullOrEmpty(_comment) || FilterComments)
                 return line;
             return String.IsNullOrEmpty(line) ? _comment : line + " " + _comment;
         }

@@ -1460,10 +1460,11 @@ namespace ValviDor.Framework.DataPro {
 			double newmax = _units.Convert(ut, this.MaxOutValue);
 
 			double factor = 1.0;
+			bool first = true;
 
 			// now figure out the factor we need to keep the maximum value < 65535/32767.
-			AdjustFactor(newmin, ref factor);
-			AdjustFactor(newmax, ref factor);
+			AdjustFactor(newmin, ref factor, ref first);
+			AdjustFactor(newmax, ref factor, ref first);
 			
 			// Now convert all of the calibration points.
 			double[] coords = new double[_calib.Length];
@@ -1481,7 +1482,7 @@ namespace ValviDor.Framework.DataPro {
 				} else {
 					for (int i = 0; i < _calib.Length; i++) {
 						coords[i] = _units.Convert(ut, _calib[i].Out.Value * _factor);
-						AdjustFactor(coords[i], ref factor);
+						AdjustFactor(coords[i], ref factor, ref first);
 					}
 
 					for (int i = 0; i < coords.Length; i++) {
@@ -1498,14 +1499,14 @@ namespace ValviDor.Framework.DataPro {
 			this.Name = this.AssembleScalingName();
 		}
 
-		private void AdjustFactor(double value, ref double factor) {
+		private void AdjustFactor(double value, ref double factor, ref bool first) {
 			if (value != 0) {
 				int maxAllowable = _signed ? 32767 : 65535;
 
 				// The factor is brought to the largest power of ten that keeps |value/factor| at
-				// or below the limit. Because it only grows after the first call, it suits the
+				// or below the limit. Because it only grows after the first value, it suits the
 				// largest value seen.
-				while (Math.Abs(value / factor) < maxAllowable)
+				while (first && Math.Abs(value / factor) < maxAllowable)
 				{
 					factor = factor / 10.0;
 				}
@@ -1513,6 +1514,7 @@ namespace ValviDor.Framework.DataPro {
 				{
 					factor = factor * 10.0;
 				}
+				first = false;
 			}
 		}
 	} // ScalingItem class
