@@ -7,7 +7,7 @@ make -s -C stubs
 dotnet build TPMSConfigUtility.sln -nologo -v q
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
-xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none | tee /tmp/xunit.out
+LD_PRELOAD="$PWD/stubs/ptyioctl.so" xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none | tee /tmp/xunit.out
 rc=${PIPESTATUS[0]}
 set -e
 # the summary in the plain form: N passed, N failed
