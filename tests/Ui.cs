@@ -97,6 +97,11 @@ namespace Tests
 
         static string AllText(Control c)
         {
+            // Mono's message box draws its text, kept in a field
+            System.Reflection.FieldInfo message = c.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            if (message != null)
+                return (string)message.GetValue(c);
+
             string s = "";
             foreach (Control child in c.Controls)
                 s += " " + child.Text + AllText(child);
