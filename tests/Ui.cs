@@ -48,29 +48,41 @@ namespace Tests
                 throw new InvalidOperationException(message);
         }
 
+        static int depth;
+
         /// <summary>
         /// Forms opened (and message boxes shown) while action runs; each is handed to answer,
-        /// from its own modal loop, and then closed unless answer closed it.
+        /// from its own modal loop, and then closed unless answer closed it. Only the innermost
+        /// call answers; a failure in answer is thrown here.
         /// </summary>
         public static List<string> Answer(Action action, Action<Form> answer = null)
         {
             List<string> texts = new List<string>();
-            HashSet<Form> before = new HashSet<Form>();
-            foreach (Form f in Application.OpenForms)
-                before.Add(f);
+            HashSet<Form> before = new HashSet<Form>(OpenForms());
+            Exception failure = null;
+            int level = ++depth;
 
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 50;
             timer.Tick += delegate
             {
+                if (level != depth)
+                    return;
                 foreach (Form f in new List<Form>(OpenForms()))
                 {
                     if (before.Contains(f) || !f.Visible)
                         continue;
                     before.Add(f);
                     texts.Add(f.Text + ": " + AllText(f));
-                    if (answer != null)
-                        answer(f);
+                    try
+                    {
+                        if (answer != null && failure == null)
+                            answer(f);
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
                     if (!f.IsDisposed && f.Visible)
                         f.Close();
                 }
@@ -83,9 +95,12 @@ namespace Tests
             }
             finally
             {
+                depth--;
                 timer.Stop();
                 timer.Dispose();
             }
+            if (failure != null)
+                throw new Exception("answering a window failed", failure);
             return texts;
         }
 
