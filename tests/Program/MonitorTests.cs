@@ -61,6 +61,7 @@ namespace Tests.Program
         {
             var settings = TPMSConfigUtility.Properties.Settings.Default;
             settings.FL_Format = 0;
+            settings.FL_GridLines = false;
             settings.FR_GridLines = false;
             using (App app = new App(true))
             {
