@@ -92,6 +92,17 @@ namespace Tests.Program
         }
 
         [Fact]
+        public void SettingsThatWereNotUsedSurviveAClose()
+        {
+            var settings = TPMSConfigUtility.Properties.Settings.Default;
+            settings.Reset();
+            new App(true).Dispose();
+            settings.Reload();
+            Assert.Equal(System.Drawing.Color.Black, settings.RR_BackColor);
+            Assert.NotEqual(System.Drawing.Size.Empty, settings.MonitorFormSize);
+        }
+
+        [Fact]
         public void F10InEngineeringModeAppendsASnapshot()
         {
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "RR_snapshot.csv");
