@@ -17,11 +17,11 @@ namespace SelectionFrames
     public ExampleForm()
     {
       Text = "Selection frames";
-      ClientSize = new Size( 640, 400 );
+      ClientSize = new Size( 860, 400 );
 
       Panel surface = new Panel();
       surface.Name = "surface";
-      surface.Bounds = new Rectangle( 0, 40, 640, 360 );
+      surface.Bounds = new Rectangle( 0, 40, 860, 360 );
       surface.BackColor = Color.White;
       Controls.Add( surface );
 
