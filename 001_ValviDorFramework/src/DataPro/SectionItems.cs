@@ -19,17 +19,12 @@ namespace ValviDor.Framework.DataPro
     [Serializable]
     public class ChannelItem : KeywordItem
     {
+        // the channel's place in the file, from 0
         private ushort _number;
 
         public ChannelItem(ushort number)
         {
             _number = number;
-        }
-
-        // the channel's place in the file, from 0
-        public ushort Number
-        {
-            get { return _number; }
         }
 
         public static bool IsStatement(string s)

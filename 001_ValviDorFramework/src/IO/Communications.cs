@@ -37,11 +37,6 @@ namespace ValviDor.Framework.IO.Serial
 
         public event DebugCommsEventHandler DebugCommsEvent;
 
-        public bool IsOpen
-        {
-            get { return _port != null && _port.IsOpen; }
-        }
-
         public void Open(string portName)
         {
             Close();
