@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.IO;
 using System.IO.Ports;
 using System.Windows.Forms;
@@ -47,11 +46,6 @@ namespace TPMSConfigUtility
         {
             Comms.Measurement = MeasurementType.None;
             Comms.Close();
-
-            // Mono saves a setting that was not changed as empty, which loads back as nothing, so
-            // each one is set to its own value first
-            foreach (SettingsProperty property in Properties.Settings.Default.Properties)
-                Properties.Settings.Default[property.Name] = Properties.Settings.Default[property.Name];
             Properties.Settings.Default.Save();
         }
 
