@@ -159,7 +159,7 @@ namespace TPMSConfigUtility
             this.uxLog.Multiline = true;
             this.uxLog.ReadOnly = true;
             this.uxLog.ScrollBars = ScrollBars.Vertical;
-            this.uxLog.Font = new Font(FontFamily.GenericMonospace, 8.25f);
+            this.uxLog.Font = new Font("Courier New", 8.25f);
 
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
