@@ -113,6 +113,21 @@ namespace Tests.Framework
         }
 
         [Fact]
+        public void RescaleWritesTheVariablesBackWithoutAViewOfItsScaling()
+        {
+            const string text = "CHANNELS\nSET PMAX 1000\nSCALINGS\nSCALING FUELP-KPA AX+B 0 1000 2 0 0 4095 PMAX\n";
+            foreach (string views in new[] { "", "VIEWS\nVIEW FUELP FUELP-PSI ____0\n" })
+            {
+                DefinitionFile file = Read<DefinitionFile>(text + views);
+                Assert.Equal("FUELP-0.001BAR", file.Rescale("FUELP", UnitType.Bar).Name);
+                int pmax;
+                Assert.True(file.GetVariable("PMAX", out pmax));
+                Assert.Equal(10000, pmax);
+                Assert.EndsWith(views, Write(file, false));
+            }
+        }
+
+        [Fact]
         public void ScalingNamesOfAChannel()
         {
             DefinitionFile file = Read<DefinitionFile>("CHANNELS\nSCALINGS\nSCALING T-C AX+B 0 100 2 0 0 100 100\nSCALING T-F AX+B 0 100 2 0 32 100 212\n");

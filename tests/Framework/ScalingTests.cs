@@ -67,6 +67,14 @@ namespace Tests.Framework
         }
 
         [Fact]
+        public void APictureThatExactlyFitsKeepsItsPrefix()
+        {
+            ScalingItem s = Scaling("SCALING BOOST-0.01BAR AX+B 0 300 2 0 0 4095 300");
+            s.Rescale(UnitType.Kilopascals);
+            Assert.Equal("___##0.00", s.GetPicture("___##0.00"));
+        }
+
+        [Fact]
         public void RegressionNeedsTwoDistinctX()
         {
             double slope = 0, offset = 0;

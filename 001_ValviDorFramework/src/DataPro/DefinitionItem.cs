@@ -543,14 +543,14 @@ namespace ValviDor.Framework.DataPro
             oldScaling.Rescale(ut); // modifies the values in place
 
             // fix up the view item to use the new scaling
-            ViewItem view = Views[channelName] as ViewItem;
+            ViewItem view = Views == null ? null : Views[channelName] as ViewItem;
             // The view is only updated when it pointed at this scaling. A view using another
             // scaling for the channel is left as it was.
-            if (view == null || (String.Compare(view.ScalingName, scalingName, true) != 0))
-                return oldScaling;
-
-            view.ScalingName = oldScaling.Name;
-            view.Picture = oldScaling.GetPicture(view.Picture);
+            if (view != null && (String.Compare(view.ScalingName, scalingName, true) == 0))
+            {
+                view.ScalingName = oldScaling.Name;
+                view.Picture = oldScaling.GetPicture(view.Picture);
+            }
 
             // Calibration outputs bound to variables are written back to their set items, so the
             // stored variable values match the new units.

@@ -1438,7 +1438,7 @@ namespace ValviDor.Framework.DataPro {
 
 			if (extra < 0) {
 				newPicture = newPicture.Insert(0, prefix.Substring(0, prefix.Length + extra));
-			} else if (extra > 0) {
+			} else {
 				newPicture = newPicture.Insert(0, new String('_', extra));
 				newPicture = newPicture.Insert(0, prefix);
 			}
