@@ -267,12 +267,12 @@ namespace ValviDor.Windows.Forms
       Size size = Size.Empty;
 
       GrabFrame.DragMode mode = GrabFrame.DragMode.None;
-      // The first focused frame is the reference. With none focused, mode stays None and no frame
-      // changes.
+      // The first frame that holds the focus, itself or through its child (a Button takes the
+      // focus a frame is given), is the reference. With none, mode stays None and no frame changes.
       foreach ( SelectionFrame frame in _frames )
       {
         size = Size.Empty;
-        if ( frame.Focused )
+        if ( frame.ContainsFocus )
         {
           switch ( align )
           {
@@ -327,7 +327,7 @@ namespace ValviDor.Windows.Forms
         // Turns the reference value into this frame's offset. For Centers, a frame at Left 10,
         // Width 60 has its centre at 40, so it moves 90 - 40 = 50 to the right.
         sizeDelta = size;
-        if ( !frame.Focused )
+        if ( !frame.ContainsFocus )
         {
           switch ( align )
           {

@@ -132,6 +132,23 @@ namespace Tests.WindowsForms
         }
 
         [Fact]
+        public void AlignFollowsAFrameThatHoldsAButton()
+        {
+            using (Surface s = new Surface())
+            {
+                Button button = new Button();
+                button.Bounds = new Rectangle(200, 40, 80, 30);
+                s.Panel.Controls.Add(button);
+                s.Manager.Add(button, false);
+                s.Mouse(new Point(60, 35), "click 1");
+                s.CtrlClick(new Point(240, 55));
+                s.Manager.Align(SelectionFrameManager.Alignment.Lefts);
+                Assert.Equal(200, s.Label.Left);
+                Assert.Equal(200, button.Left);
+            }
+        }
+
+        [Fact]
         public void MirrorFlipsTheSelectedPictureAndLockStopsSelection()
         {
             using (Surface s = new Surface())
