@@ -172,7 +172,7 @@ namespace TPMSConfigUtility
 			this.Name = "MonitorForm";
 			this.ShowIcon = false;
 			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterScreen;
+			this.StartPosition = FormStartPosition.Manual;
 			this.Text = "Data Monitor";
 			this.Load += new EventHandler(this.MonitorForm_Load);
 			this.FormClosing += new FormClosingEventHandler(this.MonitorForm_FormClosing);

@@ -369,7 +369,7 @@ namespace TPMSConfigUtility
 					for (int i = 0; i < sl.Count; i++)
 					{
 						// A Corner of -1 writes to every corner's file.
-						if (i == f.Corner || f.Corner == -1)
+						if ((i == f.Corner || f.Corner == -1) && sl[i] != null)
 						{
 							var s = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 							// The files are per corner, e.g. "FL_snapshot.csv", in the user's
@@ -392,7 +392,7 @@ namespace TPMSConfigUtility
 		
 		/// <summary>
 		/// This builds one comma-joined line per panel, with fields in sorted key order so the
-		/// columns stay stable. Only string values are used, and a panel with none adds no line.
+		/// columns stay stable. Only string values are used; a panel with none adds null, so no row.
 		/// </summary>
 		private System.Collections.Specialized.StringCollection SnapshotData()
 		{
@@ -410,7 +410,7 @@ namespace TPMSConfigUtility
 				{
 					if (d[k] is string) l.Add(StripUnits((string)d[k]));
 				}
-				if (l.Count > 0) sl.Add(string.Join(",", (string[])l.ToArray(typeof(string))));
+				sl.Add(l.Count > 0 ? string.Join(",", (string[])l.ToArray(typeof(string))) : null);
 			}
 			
 			return sl;

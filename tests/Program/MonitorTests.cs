@@ -86,7 +86,9 @@ namespace Tests.Program
                     Assert.Equal(System.Drawing.Color.Yellow, settings.FL_ForeColor);
                     form.Size = new System.Drawing.Size(700, 500);
                     Assert.Equal(new System.Drawing.Size(700, 500), settings.MonitorFormSize);
+                    form.Location = new System.Drawing.Point(60, 40);
                 });
+                app.Click("uxAdvancedMonitor", form => Assert.Equal(new System.Drawing.Point(60, 40), form.Location));
                 Assert.Equal(MeasurementType.None, Form1.Comms.Measurement);
             }
         }
@@ -117,6 +119,8 @@ namespace Tests.Program
                     app.Click("uxSimpleMonitor", form =>
                     {
                         Ui.Pump(1500);
+                        // a front left panel with no data writes no row and shifts no other
+                        Ui.Find<DataMonitor>(form, "dataMonitor1").DataObject = null;
                         Message msg = new Message();
                         object[] args = { msg, Keys.F10 };
                         Ui.Answer(() => form.GetType().GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args), input =>
@@ -128,6 +132,7 @@ namespace Tests.Program
                     });
                 }
                 string[] lines = File.ReadAllLines(file);
+                Assert.True(new FileInfo(file).Length > before);
                 Assert.StartsWith("42,", lines[lines.Length - 1]);
                 Assert.Equal(5, lines[lines.Length - 1].Split(',').Length);
             }
