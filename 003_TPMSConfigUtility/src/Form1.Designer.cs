@@ -17,6 +17,17 @@ namespace TPMSConfigUtility
             base.Dispose(disposing);
         }
 
+        // Mono's UpDownBase leaves ChangingText set after a text that did not change, and then
+        // takes the user's next keystroke for the program's own; .NET clears it in Text's setter.
+        private sealed class NumberBox : NumericUpDown
+        {
+            protected override void UpdateEditText()
+            {
+                base.UpdateEditText();
+                ChangingText = false;
+            }
+        }
+
         // a label and a number box at (x, y) on the parent
         private static NumericUpDown AddField(Control parent, string name, string text, int x, int y, decimal min, decimal max, bool hex)
         {
@@ -24,7 +35,7 @@ namespace TPMSConfigUtility
             label.AutoSize = true;
             label.Location = new Point(x, y + 3);
             label.Text = text;
-            NumericUpDown box = new NumericUpDown();
+            NumericUpDown box = new NumberBox();
             box.Name = name;
             box.Location = new Point(x + 95, y);
             box.Size = new Size(75, 20);

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Windows.Forms;
 using Xunit;
 
@@ -98,8 +99,16 @@ namespace Tests.Program
                 app.Click("uxDeleteAll");
                 Assert.True(app.Sent("cmd 63 data 01-00-00-00-00"));
 
-                app.Find<NumericUpDown>("uxSet").Value = 1;
-                app.Find<NumericUpDown>("uxCorner").Value = 3;
+                // one key typed into each box, left with Tab, is the number sent
+                foreach (string typed in new[] { "uxSet 1", "uxCorner 3" })
+                {
+                    NumericUpDown box = app.Find<NumericUpDown>(typed.Split(' ')[0]);
+                    box.Focus();
+                    Ui.Pump(100);
+                    var p = box.PointToScreen(new System.Drawing.Point(10, 10));
+                    Process.Start("xdotool", string.Format("mousemove {0} {1} key ctrl+a {2} Tab", p.X, p.Y, typed.Split(' ')[1])).WaitForExit();
+                    Ui.Pump(200);
+                }
                 app.Click("uxDeleteAt");
                 Assert.True(app.Sent("cmd 63 data 02-01-03-00-00"));
             }
