@@ -4,7 +4,7 @@
  * M5e frame (FF len cmd data.. crcHi crcLo) with FF len cmd 00 00 data.. crcHi crcLo: status OK
  * and a reply of the length that the program reads. What a Set command stores is what the paired
  * Get returns. A start-mode command (50 simple, 51 advanced) is followed by a streamed frame of
- * that mode for each corner every 300 ms until the next command.
+ * that mode for each selected corner every 300 ms until the next command but a corner select (53).
  *
  * usage: boxsim /path/of/link
  */
@@ -104,7 +104,8 @@ static void command(unsigned char cmd, const unsigned char *d, int len)
 {
     unsigned char r[16];
     memset(r, 0, sizeof r);
-    streaming = 0;
+    if (cmd != 0x53)
+        streaming = 0;
 
     switch (cmd) {
     case 0x50: case 0x51:
