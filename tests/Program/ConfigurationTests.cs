@@ -100,13 +100,13 @@ namespace Tests.Program
                 Assert.True(app.Sent("cmd 63 data 01-00-00-00-00"));
 
                 // one key typed into each box, left with Tab, is the number sent
-                foreach (string typed in new[] { "uxSet 1", "uxCorner 3" })
+                foreach (string[] typed in new[] { new[] { "uxSet", "1" }, new[] { "uxCorner", "3" } })
                 {
-                    NumericUpDown box = app.Find<NumericUpDown>(typed.Split(' ')[0]);
+                    NumericUpDown box = app.Find<NumericUpDown>(typed[0]);
                     box.Focus();
                     Ui.Pump(100);
                     var p = box.PointToScreen(new System.Drawing.Point(10, 10));
-                    Process.Start("xdotool", string.Format("mousemove {0} {1} key ctrl+a {2} Tab", p.X, p.Y, typed.Split(' ')[1])).WaitForExit();
+                    Process.Start("xdotool", string.Format("mousemove {0} {1} key ctrl+a {2} Tab", p.X, p.Y, typed[1])).WaitForExit();
                     Ui.Pump(200);
                 }
                 app.Click("uxDeleteAt");
