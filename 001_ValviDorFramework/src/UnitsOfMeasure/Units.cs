@@ -45,8 +45,6 @@ namespace ValviDor.Framework.UnitsOfMeasure
             { UnitType.Feet, 0.3048 },
             { UnitType.Inches, 0.0254 },
 
-            { UnitType.Fahrenheit, 5.0 / 9.0 },
-
             { UnitType.Bar, 100000.0 },
             { UnitType.Millibar, 100.0 },
             { UnitType.PoundsPerSquareInch, 6894.757293168 },
