@@ -128,6 +128,19 @@ namespace Tests.Framework
         }
 
         [Fact]
+        public void RescaleOfAChannelWithNoScalingOrInAFileWithNoScalings()
+        {
+            DefinitionFile file = Read<DefinitionFile>("CHANNELS\nSET P 5\nSCALINGS\nSCALING BOOST-PSI NO_SCALING 0 30\n");
+            ScalingItem scaling = file.Rescale("BOOST", UnitType.Kilopascals);
+            Assert.Equal("SCALING BOOST-0.01KPA NO_SCALING 0 20684", scaling.ToString());
+            Assert.Equal(206.84, scaling.MaxOutValue, 2);
+
+            file = Read<DefinitionFile>("CHANNELS\nCHANNEL BOOST 1 2\n");
+            Assert.Null(file.GetScaling("BOOST"));
+            Assert.Null(file.Rescale("BOOST", UnitType.Kilopascals));
+        }
+
+        [Fact]
         public void ScalingNamesOfAChannel()
         {
             DefinitionFile file = Read<DefinitionFile>("CHANNELS\nSCALINGS\nSCALING T-C AX+B 0 100 2 0 0 100 100\nSCALING T-F AX+B 0 100 2 0 32 100 212\n");

@@ -38,6 +38,10 @@ namespace Tests.Framework
                 "INPUTS\n\\ Engine message\nINPUT RPM 1\nINPUT TPS 2\n\\ Wheel message\nINPUT WSPD 3\n" +
                 "CAN_MESSAGES\nHEX\nCAN_MESSAGE 100 \\ Engine message\nCAN_CHANNEL RPM 0 10\nCAN_CHANNEL TPS 10 8\n" +
                 "CAN_MESSAGE 200 \\ Wheel message\nCAN_CHANNEL WSPD 0 10\nDECIMAL\nDONE\n", text);
+
+            GatewayFile noMessages = DefinitionFileTests.Read<GatewayFile>("CHANNELS\nCHANNEL RPM 1 2\nSCALINGS\n");
+            Assert.Equal("NEW_DEFINITION\nCHANNELS\nSCALINGS\nINPUTS\nCAN_MESSAGES\nHEX\nDECIMAL\nDONE\n", DefinitionFileTests.Write(noMessages, false));
+            Assert.Equal(0, noMessages.Validate());
         }
 
         [Fact]

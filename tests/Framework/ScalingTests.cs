@@ -50,6 +50,14 @@ namespace Tests.Framework
         }
 
         [Fact]
+        public void ADivXScalesTheReciprocalThroughItsTable()
+        {
+            ScalingItem s = Scaling("SCALING EGT-C A/X 0 1000 2 0 0 1000 500 5000 2");
+            Assert.Equal(250.0, s.Scale(10), 6);
+            Assert.Equal(10.0, s.BackScale(250.0));
+        }
+
+        [Fact]
         public void SlopeAndOffsetRegenerateTheTable()
         {
             ScalingItem s = Scaling("SCALING P-PSI AX+B 0 100 2 0 0 4095 100");
@@ -67,11 +75,33 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void APictureThatExactlyFitsKeepsItsPrefix()
+        public void SignedAndSignBitTablesKeepToTheirBits()
+        {
+            // 14 value bits copied under a 16-bit sign bit
+            ScalingItem bits = Scaling("SCALING V-V AX+B -200 200 8 0 0 16383 100 16384 0 32767 100 32768 0 49151 -100 49152 0 65535 -100");
+            double slope, offset;
+            double[] x, y;
+            Assert.True(bits.GetSlopeOffset(out slope, out offset, 16, out x, out y));
+            Assert.Equal(ScalingItem.SignType.SignBit, bits.InputSignType);
+            Assert.Equal(14, bits.ValueBitCount);
+            Assert.Equal(100.0 / 16383, slope, 9);
+
+            // a 12-bit two's complement input, given limits past its range
+            ScalingItem signed = Scaling("SCALING G-G AX+B -1000 1000 4 0 0 2047 1000 2048 -1000 4095 -1");
+            Assert.True(signed.GetSlopeOffset(out slope, out offset, 12, out x, out y));
+            Assert.Equal(ScalingItem.SignType.Signed, signed.InputSignType);
+            signed.SetSlopeOffset(0.25, 0, 12);
+            Assert.Equal(511.75, signed.Scale(2047), 0);
+            Assert.Equal(-512.0, signed.Scale(2048), 0);
+        }
+
+        [Fact]
+        public void APictureThatExactlyFitsKeepsItsPrefixAndALongerOneDropsIt()
         {
             ScalingItem s = Scaling("SCALING BOOST-0.01BAR AX+B 0 300 2 0 0 4095 300");
             s.Rescale(UnitType.Kilopascals);
             Assert.Equal("___##0.00", s.GetPicture("___##0.00"));
+            Assert.Equal("##0.00", s.GetPicture("_#0"));
         }
 
         [Fact]

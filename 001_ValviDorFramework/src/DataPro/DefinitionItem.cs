@@ -463,7 +463,7 @@ namespace ValviDor.Framework.DataPro
         // get the scaling item by channel name
         public ScalingItem GetScaling(String channelName)
         {
-            if (String.IsNullOrEmpty(channelName))
+            if (String.IsNullOrEmpty(channelName) || Scalings == null)
                 return null;
 
             ScalingItem foundItem = null;
@@ -554,7 +554,7 @@ namespace ValviDor.Framework.DataPro
 
             // Calibration outputs bound to variables are written back to their set items, so the
             // stored variable values match the new units.
-            foreach (CalibPoint point in oldScaling._calib)
+            foreach (CalibPoint point in oldScaling._calib ?? new CalibPoint[0])
             {
                 CalibValue value = point.Out;
                 if (value.IsVariable())
@@ -668,6 +668,8 @@ namespace ValviDor.Framework.DataPro
         {
             DefinitionFile gwFile = new DefinitionFile();
             CreateGatewayTemplate(gwFile);
+            if (CanMessages == null)
+                return gwFile.Write(writer, noComments);
 
             RecursiveSort(CanMessages);
 
@@ -924,7 +926,7 @@ namespace ValviDor.Framework.DataPro
             // 2. Overlap errors are recorded on the items but are not added to this count.
             int Errors = 0;
 
-            if (CanMessages.Count == 0)
+            if (CanMessages == null || CanMessages.Count == 0)
                 return Errors;
 
             CanMessageItem msg = null;

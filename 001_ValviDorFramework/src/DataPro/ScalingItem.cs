@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using ValviDor.Framework.UnitsOfMeasure;
@@ -299,7 +300,7 @@ namespace ValviDor.Framework.DataPro {
 
 			int signIndex = 0;
 
-            Double maxOut = Double.NaN;
+            Double maxOut = Y.Max();
 
             Int32 index = Array.FindIndex(X, n => n == signBit);
 
@@ -325,9 +326,9 @@ namespace ValviDor.Framework.DataPro {
 					{
 						InputSignType = SignType.SignBit;
 
-                        // maxOut is never reassigned from NaN, and NaN == NaN is false. So only
-                        // X.Length == 4 leads to the early return here.
-                        if (X.Length == 4 || maxOut == Double.NaN)
+                        // A plain four-point table, or one whose largest output appears only once,
+                        // has no repeated copies below the sign bit to count the value bits from.
+                        if (X.Length == 4 || Array.IndexOf(Y, maxOut) == Array.LastIndexOf(Y, maxOut))
                         {
                             // In sign-bit form the magnitude uses every bit below the sign bit.
                             // For example, bitCount 16 gives ValueBitCount 15.
@@ -624,9 +625,9 @@ namespace ValviDor.Framework.DataPro {
 				
 				_max = Math.Min(_max, value);
 
-				range.Min = Math.Max(range.Min, -32768);
+				range.Min = Math.Max(range.Min, bitCountRange.Min);
 			
-				range.Max = Math.Min(range.Max, 32767);
+				range.Max = Math.Min(range.Max, bitCountRange.Max);
 
 				y1 = OutOfRangeValue((Int32)le.GetY(range.Min));
 				y2 = OutOfRangeValue((Int32)le.GetY(range.Max));
@@ -687,9 +688,9 @@ namespace ValviDor.Framework.DataPro {
 				_max = Math.Min(_max, value);
 				
 				
-				range.Min = Math.Max(range.Min, -32767);
+				range.Min = Math.Max(range.Min, bitCountRange.Min);
 			
-				range.Max = Math.Min(range.Max, 32767);
+				range.Max = Math.Min(range.Max, bitCountRange.Max);
 
 				y1 = OutOfRangeValue((Int32)le.GetY(range.Min));
 				y2 = OutOfRangeValue((Int32)le.GetY(range.Max));
@@ -848,11 +849,12 @@ namespace ValviDor.Framework.DataPro {
 						
 			for(i = 0; i < calibPointsList.Count - 1; i++)
 			{
-				// Only the next point is removed, and i does not move back. So a run of three
-				// identical points collapses to two per pass.
+				// The next point is removed and i stays, so a run of identical points collapses
+				// to one.
 				if(calibPointsList[i].Equals(calibPointsList[i + 1]))
 				{
 					calibPointsList.RemoveAt(i + 1);
+					i--;
 				}
 				else
 				{
@@ -1159,6 +1161,9 @@ namespace ValviDor.Framework.DataPro {
 				case ScalingType.ABDivX:
 					In = ABDivX(In);
 					break;
+				case ScalingType.ADivX:
+					In = AXPlusB(_factorA / In);
+					break;
 				case ScalingType.AXPlusB:
 					In = AXPlusB(In);
 					break;
@@ -1178,6 +1183,9 @@ namespace ValviDor.Framework.DataPro {
 					// The output is divided by _factor first and then rounded to a whole raw
 					// count.
 					Out = Math.Round(BackABDivX(Out/_factor));
+					break;
+				case ScalingType.ADivX:
+					Out = Math.Round(_factorA / BackAXPlusB(Out/_factor));
 					break;
 				case ScalingType.AXPlusB:
 					Out = Math.Round(BackAXPlusB(Out/_factor));
@@ -1431,13 +1439,13 @@ namespace ValviDor.Framework.DataPro {
 			String newPicture = GetPictureFormatString();
 
 			// The prefix runs through the last '_'. A shorter new picture is padded with '_' so it
-			// keeps the old total length, and a longer one eats into the prefix.
+			// keeps the old total length, and a longer one eats into the prefix, down to none of it.
 			String prefix = oldPicture.Substring(0, oldPicture.LastIndexOf('_') + 1);
 
 			int extra = oldPicture.Length - prefix.Length - newPicture.Length;
 
 			if (extra < 0) {
-				newPicture = newPicture.Insert(0, prefix.Substring(0, prefix.Length + extra));
+				newPicture = newPicture.Insert(0, prefix.Substring(0, Math.Max(0, prefix.Length + extra)));
 			} else {
 				newPicture = newPicture.Insert(0, new String('_', extra));
 				newPicture = newPicture.Insert(0, prefix);
@@ -1467,7 +1475,7 @@ namespace ValviDor.Framework.DataPro {
 			AdjustFactor(newmax, ref factor, ref first);
 			
 			// Now convert all of the calibration points.
-			double[] coords = new double[_calib.Length];
+			double[] coords = new double[_calib == null ? 0 : _calib.Length];
 
 			if (_type != ScalingType.NoScale) {
 				if (_type == ScalingType.ABDivX && _units.IsQuantity(QuantityType.Velocity) && 2 == _calib.Length && ut != UnitType.Knots) {
