@@ -202,10 +202,10 @@ namespace ValviDor.Windows.Forms
       else if ( grabRect[6].Contains( pt ) )
         Cursor.Current = Cursors.SizeNESW;
       else if ( ( pt.X >= clientRect.Left && pt.X <= clientRect.Right ) &&
-                ( ( pt.Y <= clientRect.Top || pt.Y >= clientRect.Bottom ) ) )
+                ( ( pt.Y < clientRect.Top || pt.Y >= clientRect.Bottom ) ) )
         Cursor.Current = Cursors.SizeNS;
       else if ( pt.Y >= clientRect.Top && pt.Y <= clientRect.Bottom &&
-                ( pt.X <= clientRect.Left || pt.X >= clientRect.Right ) )
+                ( pt.X < clientRect.Left || pt.X >= clientRect.Right ) )
         Cursor.Current = Cursors.SizeWE;
       else if ( clientRect.Contains( pt ) )
         Cursor.Current = Cursors.SizeAll;
@@ -392,7 +392,7 @@ namespace ValviDor.Windows.Forms
       dragBoxFromMouseDown = Rectangle.Empty;
       // Lifts the cursor clip set in OnMouseDown. The final ResizeChild with None reports the
       // completed drag.
-      Cursor.Clip = Screen.PrimaryScreen.Bounds;
+      Cursor.Clip = Rectangle.Empty;
       Cursor.Current = newCursor;
       ResizeChild( DragMode.None, Size.Empty, true, true );
     }

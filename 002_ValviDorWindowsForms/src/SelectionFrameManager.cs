@@ -227,14 +227,14 @@ namespace ValviDor.Windows.Forms
     }
 
     /// <summary>
-    /// Only frames whose first child is a PictureBox are touched, and the image itself is flipped
-    /// in place. Rotate180FlipX gives the same result as a vertical flip.
+    /// Only frames whose first child is a PictureBox with an image are touched, and the image
+    /// itself is flipped in place. Rotate180FlipX gives the same result as a vertical flip.
     /// </summary>
     public void Rotate( Rotation rotate )
     {
       foreach ( SelectionFrame frame in _frames )
       {
-        if ( frame.Controls[0] is PictureBox )
+        if ( frame.Controls[0] is PictureBox && ( ( PictureBox )frame.Controls[0] ).Image != null )
         {
           PictureBox ctrl = ( PictureBox )frame.Controls[0];
           if ( rotate == Rotation.Mirror )

@@ -164,6 +164,8 @@ namespace Tests.WindowsForms
                 Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(115, 5).ToArgb());
                 s.Manager.Rotate(SelectionFrameManager.Rotation.Flip);
                 Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(115, 75).ToArgb());
+                s.Picture.Image = null;
+                s.Manager.Rotate(SelectionFrameManager.Rotation.Mirror);
 
                 s.Mouse(new Point(380, 20), "click 1");
                 s.Manager.Locked = true;
