@@ -382,6 +382,7 @@ namespace TPMSConfigUtility
 						}
 					}
 				}
+				f.Dispose();
 				return true;
 			}
 			else

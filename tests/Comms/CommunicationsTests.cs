@@ -56,6 +56,9 @@ namespace Tests.Comms
                     comms.Close();
                 }
                 Assert.Equal(Communications.STATUS_NOT_OPEN, comms.ResetInterogator());
+                // a start that fails sets no mode, so it can be tried again
+                comms.Measurement = MeasurementType.Simple;
+                Assert.Equal(MeasurementType.None, comms.Measurement);
             }
         }
 

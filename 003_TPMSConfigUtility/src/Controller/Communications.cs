@@ -596,6 +596,8 @@ namespace TPMSConfigUtility.Controller
                                 this.StartOutOfBoundsSimulator(CMD_START_SIMPLE_MODE, 300);
                             }
                         }
+                        else
+                            value = MeasurementType.None;
                         break;
                     case MeasurementType.Advanced:
                         if (base.SendMessage(CMD_START_ADV_MODE, ref data, false) == OK)
@@ -610,11 +612,13 @@ namespace TPMSConfigUtility.Controller
                                 this.StartOutOfBoundsSimulator(CMD_START_ADV_MODE, 300);
                             }
                         }
+                        else
+                            value = MeasurementType.None;
                         break;
                 }
 
-                // This is set even when the start command fails or value is None, so setting the
-                // same mode again returns early without resending the start command.
+                // A start command that fails leaves no mode set, so the same mode can be tried
+                // again.
                 measurementType = value;
             }
         }
